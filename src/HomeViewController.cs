@@ -387,6 +387,7 @@ public class HomeViewController : BaseViewController
         {
             Ads.Instance.ShowBanner();
         }
+        ShowAlertNotification();
     }
 
     private void OnToggleValueChanged(bool flag)

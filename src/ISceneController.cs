@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a scene's controller; nothing is called through it.
+/// </summary>
+public interface ISceneController
+{
+}
