@@ -227,6 +227,7 @@ public static class MainScene
         vc.codeInput.codeTexts = new List<Text>();
         for (var i = 0; i < 6; i++) vc.codeInput.codeTexts.Add(Label("code", code.transform, ""));
         vc.buttonCommit = Btn("buttonCommit", t, "提交");
+        vc.buttonCommit.interactable = false;
         vc.buttonBack = Btn("buttonBack", t, "返回");
     }
 

@@ -770,6 +770,7 @@ public class HomeViewController : BaseViewController
                                             // Completed type-1 tasks are dropped from the list.
                                             // Because this skips AddItem and ++i, the later items
                                             // keep consecutive indexes.
+                                            Destroy(missionItem.gameObject);
                                             continue;
                                         }
                                     }

@@ -19,7 +19,7 @@ public class InviteCodeViewController : BaseViewController {
     }
 	private void OnButtonBackClicked(){
         SendMsg("ecv", viewName);
-        ChickenUtils.SetButtonCooldown(this, buttonCommit, 0.15f);
+        ChickenUtils.SetButtonCooldown(this, buttonBack, 0.15f);
 	}
 	//接受邀请按钮
 	void OnButtonCommitClicked(){	

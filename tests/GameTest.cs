@@ -95,7 +95,7 @@ public abstract class GameTest
     {
         mobile = mobile ?? NewMobile();
         Tap("MainMenu/buttonPhoneLogin");
-        RunUntil(() => Shows("获取验证码"));
+        RunUntil(() => Shows("获取验证码") && !IsMoving());
         Engine.Type("Login/inputCode", SendCode(mobile));
         Tap("Login/loginButton");
         RunUntil(() => !string.IsNullOrEmpty(UserData.Instance.userInviteCode) && !IsMoving());

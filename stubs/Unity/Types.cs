@@ -119,7 +119,7 @@ namespace UnityEngine
     {
         readonly string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
-        public void Call(string methodName, params object[] args) => Debug.Log("AndroidJavaObject " + className + "." + methodName + "(" + string.Join(", ", args) + ")");
+        public virtual void Call(string methodName, params object[] args) => Debug.Log("AndroidJavaObject " + className + "." + methodName + "(" + string.Join(", ", args) + ")");
     }
 
     public class AndroidJavaProxy
