@@ -10,18 +10,6 @@ public class StartLoginTests : GameTest
     static bool Can(string path) => Find<Selectable>(path).interactable;
     static bool OnHome() => UserData.Instance.logged && !string.IsNullOrEmpty(UserData.Instance.userInviteCode) && !IsMoving();
 
-    // As GameTest.Login, but waits for Login's slide: a login answered during it is dropped.
-    static string PhoneLogin()
-    {
-        var m = NewMobile();
-        Tap("MainMenu/buttonPhoneLogin");
-        RunUntil(() => Shows("获取验证码") && !IsMoving());
-        Engine.Type("Login/inputCode", SendCode(m));
-        Tap("Login/loginButton");
-        RunUntil(OnHome);
-        return m;
-    }
-
     // A second start of the Player: the prefs kept, the scene and statics new.
     static void Restart()
     {
@@ -108,7 +96,7 @@ public class StartLoginTests : GameTest
     public void PhoneLoginOpensHomeAndStoredIdentGoesStraightHome()
     {
         Start();
-        var mobile = PhoneLogin();
+        var mobile = Login();
         var user = UserOf(mobile);
         Assert.True(OnHome());
         Assert.Equal(user.Id, UserData.Instance.userId);
@@ -187,7 +175,7 @@ public class StartLoginTests : GameTest
     public void WechatBindRefusals()
     {
         Start();
-        var bound = PhoneLogin();
+        var bound = Login();
         lock (server.Gate) UserOf(bound).WechatToken = "wxOther" + bound;
         WeChat.WXApi.Token = "wx" + NewMobile();
         Start();
