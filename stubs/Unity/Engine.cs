@@ -45,7 +45,7 @@ namespace UnityEngine
             if (m_Active == value) return;
             m_Active = value;
             if (value) Engine.AwakeTree(this);
-            else Engine.StopCoroutines(this);
+            else Engine.StopCoroutines();
         }
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         internal Component AddComponent(Type type)
@@ -348,7 +348,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutines(GameObject go)
+        internal static void StopCoroutines()
         {
             coroutines.RemoveAll(co => !co.owner.gameObject.activeInHierarchy);
         }
