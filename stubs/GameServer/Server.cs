@@ -1,7 +1,6 @@
 // Stand-in for the game's server: HTTP routes answered from in-memory state.
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -11,7 +10,6 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading;
-using System.Web;
 
 namespace GameServer
 {
@@ -77,9 +75,9 @@ namespace GameServer
 
         class Req
         {
-            public HttpListenerContext Ctx; public JsonElement Body; public NameValueCollection Form; public User User;
-            // value from the JSON body (or form body) or else the query string; numbers come back as text
-            public string P(string name) => Str(Body, name) ?? Form?[name] ?? Ctx.Request.QueryString[name];
+            public HttpListenerContext Ctx; public JsonElement Body; public User User;
+            // value from the JSON body or else the query string; numbers come back as text
+            public string P(string name) => Str(Body, name) ?? Ctx.Request.QueryString[name];
             public double? Num(string name) =>
                 double.TryParse(P(name), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : (double?)null;
         }
@@ -116,11 +114,7 @@ namespace GameServer
                 string text;
                 using (var rd = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) text = rd.ReadToEnd();
                 var r = new Req { Ctx = ctx };
-                if (!string.IsNullOrWhiteSpace(text))
-                {
-                    r.Body = Parse(text);
-                    if (r.Body.ValueKind != JsonValueKind.Object) r.Form = HttpUtility.ParseQueryString(text);
-                }
+                if (!string.IsNullOrWhiteSpace(text)) r.Body = Parse(text);
                 Ok ok;
                 lock (Gate)
                 {

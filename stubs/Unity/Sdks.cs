@@ -76,10 +76,10 @@ public class Tracking
 {
     public static readonly Tracking Instance = new Tracking();
     bool printLog;
-    public string appId, channelId, registered, loggedIn;
+    public string appId, registered, loggedIn;
     void Log(string message) { if (printLog) Debug.Log("Tracking " + message); }
     public void setPrintLog(bool print) => printLog = print;
-    public void init(string appKey, string channel) { appId = appKey; channelId = channel; Log("init " + appKey + " " + channel); }
+    public void init(string appKey, string channel) { appId = appKey; Log("init " + appKey + " " + channel); }
     public void register(string account) { registered = account; Log("register " + account); }
     public void login(string account) { loggedIn = account; Log("login " + account); }
 }
