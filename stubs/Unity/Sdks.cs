@@ -88,8 +88,8 @@ namespace WeChat
 {
     public static class WXApi
     {
-        /// <summary>This device's WeChat account: one token for the whole run.</summary>
-        public static string Token = "wx" + Guid.NewGuid().ToString("N").Substring(0, 16);
+        /// <summary>This device's WeChat account: the same token on every start on this machine.</summary>
+        public static string Token = "wx" + Convert.ToHexString(Encoding.UTF8.GetBytes(Environment.MachineName)).ToLowerInvariant();
         public static void Auth(Action<string> onToken) { Debug.Log("WeChat authorization"); Engine.Post(() => onToken(Token)); }
         public static void Share(string title, string url, Action<bool> onDone) { Debug.Log("WeChat share " + title + " " + url); Engine.Post(() => onDone(true)); }
     }
