@@ -270,7 +270,7 @@ namespace GameServer
         Ok Reward(Req r)
         {
             var id = r.P("userId")?.Trim();
-            var u = string.IsNullOrEmpty(id) ? null : Users.Find(x => x.Id.ToString() == id || x.Ident == id);
+            var u = string.IsNullOrEmpty(id) ? null : Users.Find(x => x.Id.ToString() == id);
             if (u == null) throw new Fail("用户不存在");
             var extra = Parse(r.P("extra") ?? "");
             switch (Str(extra, "reward"))

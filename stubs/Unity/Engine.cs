@@ -408,7 +408,7 @@ namespace UnityEngine
                     for (var t = from.GetType(); t != typeof(Object); t = t.BaseType)
                         foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                             if (f.IsPublic || f.IsDefined(typeof(SerializeField)))
-                                f.SetValue(pair.Value, Remap(f.GetValue(from), f.FieldType, map));
+                                f.SetValue(pair.Value, Remap(f.GetValue(from), map));
             copy.transform.SetParent(parent, false);
             return original is Component ? map[original] : copy;
         }
@@ -435,14 +435,14 @@ namespace UnityEngine
             return go;
         }
 
-        static object Remap(object value, Type type, Dictionary<Object, Object> map)
+        static object Remap(object value, Dictionary<Object, Object> map)
         {
             if (value is Events.UnityEventBase) return Activator.CreateInstance(value.GetType());
             if (value is Object o) return map.TryGetValue(o, out var mapped) ? mapped : o;
             if (value is IList list && value.GetType().IsGenericType && typeof(Object).IsAssignableFrom(value.GetType().GetGenericArguments()[0]))
             {
                 var copy = (IList)Activator.CreateInstance(value.GetType());
-                foreach (var item in list) copy.Add(Remap(item, null, map));
+                foreach (var item in list) copy.Add(Remap(item, map));
                 return copy;
             }
             return value;
