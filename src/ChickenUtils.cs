@@ -123,6 +123,7 @@ public class ChickenUtils
             font.GetCharacterInfo(str[j], out character);
             lenth += character.advance;
         }
+        Object.Destroy(font);
         return lenth;
     }
 }

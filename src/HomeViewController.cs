@@ -42,6 +42,7 @@ public class HomeViewController : BaseViewController
     public Button buttonShare;
     public Button buttonSignByViewVideo;
     private bool shouldPlaySignVideo;
+    private bool loopTweensStarted;
 
     public Button buttonHistroy;
     public Button buttonSetting;
@@ -162,7 +163,7 @@ public class HomeViewController : BaseViewController
                     string msgs = "";
                     foreach (JSONObject item in content.list)
                     {
-                        msgs += (item.ToString() + "      ");
+                        msgs += ((item.IsString ? item.str : item.ToString()) + "      ");
                     }
                     if (msgs.Length > 0)
                     {
@@ -363,11 +364,15 @@ public class HomeViewController : BaseViewController
     }
     public override void OnOpen()
     {
-        // These tweens loop forever (-1) and are started on every OnOpen call.
-        bigCloud.DOShakePosition(30, 3, 3, 90, false, false).SetLoops(-1, LoopType.Yoyo);
-        smallCloud.DOShakePosition(30, 3, 3, 90, false, false).SetLoops(-1, LoopType.Yoyo);
-        buttonGiftLeft.transform.DOScale(Vector3.one * 1.2f, 1).SetLoops(-1, LoopType.Yoyo);
-        buttonGiftRight.transform.DOScale(Vector3.one * 1.2f, 1).SetLoops(-1, LoopType.Yoyo);
+        // These tweens loop forever (-1), so they are started on the first OnOpen call only.
+        if (!loopTweensStarted)
+        {
+            loopTweensStarted = true;
+            bigCloud.DOShakePosition(30, 3, 3, 90, false, false).SetLoops(-1, LoopType.Yoyo);
+            smallCloud.DOShakePosition(30, 3, 3, 90, false, false).SetLoops(-1, LoopType.Yoyo);
+            buttonGiftLeft.transform.DOScale(Vector3.one * 1.2f, 1).SetLoops(-1, LoopType.Yoyo);
+            buttonGiftRight.transform.DOScale(Vector3.one * 1.2f, 1).SetLoops(-1, LoopType.Yoyo);
+        }
         chickenAnimation.SetOnAnimationEnd(OnChikenAnimationEnd);
 
         // OnOpen can run more than once, so the old listener is removed first. Otherwise each open
@@ -651,10 +656,11 @@ public class HomeViewController : BaseViewController
     private void runTaskListRequest()
     {
         // Clears the list before the request, so a failed request leaves the list empty and shows
-        // a toast instead.
+        // a toast instead, and again on the answer, so overlapping refreshes don't stack items.
         listView.RemoveAllItems();
         NetInterface.getUserTaskList((succesMsg) =>
         {
+            listView.RemoveAllItems();
             JSONObject taskListJson = new JSONObject(succesMsg);
             UserData.Instance.userTaskListObject = taskListJson;
 

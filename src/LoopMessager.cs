@@ -34,7 +34,7 @@ public class LoopMessager : MonoBehaviour
             var localPosition = content.rectTransform.localPosition;
             localPosition.x = width;
             content.rectTransform.localPosition = localPosition;
-            content.rectTransform.DOMoveX(-textWidth, 55).SetEase(Ease.Linear).OnComplete(() => { Hide(); });
+            content.rectTransform.DOLocalMoveX(-textWidth, 55).SetEase(Ease.Linear).OnComplete(() => { Hide(); });
         });
     }
 

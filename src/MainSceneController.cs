@@ -485,7 +485,7 @@ public class MainSceneController : MonoBehaviour, ISceneController
     }
     /// <summary>
     /// Returns null for null or empty input. Otherwise it returns the first number in source plus
-    /// its unit (g, 个 or 枚), or "" when there is no unit or the value is not above zero. For
+    /// its unit (g, 个 or 枚), or "" when there is no unit or the value is not a number above zero. For
     /// example, "获得12.5g" gives "12.5g" and "共5次" gives "".
     /// </summary>
     public static string getGreenString(string source)
@@ -542,7 +542,7 @@ public class MainSceneController : MonoBehaviour, ISceneController
                 }
             }
         }
-        if (!string.IsNullOrEmpty(changeChickenNumber) && !string.IsNullOrEmpty(resultUnit) && float.Parse(changeChickenNumber) > 0)
+        if (!string.IsNullOrEmpty(changeChickenNumber) && !string.IsNullOrEmpty(resultUnit) && float.TryParse(changeChickenNumber, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float amount) && amount > 0)
         {
             changeChickenNumber = changeChickenNumber + resultUnit;
         }

@@ -40,6 +40,9 @@ public class MissionTests : GameTest
         foreach (var n in new[] { "填写邀请码", "微信转发", "观看视频", "喂鸡" }) Assert.Equal("做任务", Label(n));
         Assert.Equal("领奖励", Label("登录账号"));
         Assert.True(Orange("登录账号") && Orange("观看视频") && !Orange("填写邀请码") && !Orange("喂鸡"));
+        foreach (var tab in new[] { "Feed", "Mission", "Feed", "Mission" }) Tap("Home/toggleGroup/" + tab);
+        Run(1);
+        Assert.Equal(9, Home.listView.content.childCount);
     }
 
     [Fact]
@@ -102,6 +105,8 @@ public class MissionTests : GameTest
         Do("喂鸡");
         RunUntil(() => Shows("textDialog: 恭喜获得<color=#FC6E00>10g</color>饲料") && Label("喂鸡") == "做任务");
         Assert.Equal(410, Of(m, u => u.Fodder));
+        MainSceneController.showSucAd("{\"code\":200,\"message\":\"恭喜获得2*5g饲料\"}");
+        RunUntil(() => Shows("textDialog: 恭喜获得2*5g饲料"));
     }
 
     [Fact]

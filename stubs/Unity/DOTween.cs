@@ -98,6 +98,9 @@ namespace DG.Tweening
         public static Tweener DOMoveX(this Transform target, float endValue, float duration) =>
             DOTween.To(target, () => target.position.x, x => { var p = target.position; p.x = x; target.position = p; }, endValue, duration, Lerp);
 
+        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration) =>
+            DOTween.To(target, () => target.localPosition.x, x => { var p = target.localPosition; p.x = x; target.localPosition = p; }, endValue, duration, Lerp);
+
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration) =>
             DOTween.To(target, () => target.localPosition.y, y => { var p = target.localPosition; p.y = y; target.localPosition = p; }, endValue, duration, Lerp);
 

@@ -100,8 +100,6 @@ public class JSONObject : IEnumerable
 
     public override string ToString()
     {
-        if (kind == JsonValueKind.String)
-            return stringValue;
         StringBuilder sb = new StringBuilder();
         WriteJson(sb);
         return sb.ToString();
