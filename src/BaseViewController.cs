@@ -53,6 +53,6 @@ public class BaseViewController : MonoBehaviour, IViewController {
 	/// to close it; Count is not used here.
 	/// </summary>
 	public virtual void OnBackPressed(int Count){
-		SendMsg.Invoke ("ecv", viewName);
+		SendMsg.Invoke (Constants.EVENT_CLOSE_VIEW, viewName);
 	}
 }

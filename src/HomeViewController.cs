@@ -534,7 +534,7 @@ public class HomeViewController : BaseViewController
         }
         // Hides the banner before opening the strategy page. The page's callback shows it again
         // when the page closes.
-        SendMsg("eov", MainSceneController.ViewEnum.Strategy);
+        SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.Strategy);
         GameObject cloneObject = MainSceneController.Instance.FindView(MainSceneController.ViewEnum.Strategy);
         if (cloneObject != null)
         {
@@ -1029,17 +1029,17 @@ public class HomeViewController : BaseViewController
             switch (pathid)
             {
                 case 1:// 回到邀请码填写页面
-                    SendMsg("eov", MainSceneController.ViewEnum.InviteCode);
+                    SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.InviteCode);
                     break;
                 case 2:
-                    SendMsg("eov", MainSceneController.ViewEnum.RedeemCode);
+                    SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.RedeemCode);
                     break;
                 case 3:
                     //  弹起微信授权
                     Network.wxAuth();
                     break;
                 case 4:
-                    SendMsg("eov", MainSceneController.ViewEnum.Login);
+                    SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.Login);
                     break;
                 case 5://  分享
                     OnButtonShareClicked();
@@ -1051,7 +1051,7 @@ public class HomeViewController : BaseViewController
                     // The path-7 video always offers the fixed 25 g amount, not the task's own
                     // fodderNumber.
                     Dictionary<string, string> values = new Dictionary<string, string>();
-                    values.Add("from", "doubletaskvideo");
+                    values.Add("from", Constants.INTER_ONE_BUTTON_PLAY_DIRECT);
                     values.Add("type", $"{item.type}");
                     values.Add("taskId", $"{item.id}");
                     values.Add("changeColor", "25g");
@@ -1070,7 +1070,7 @@ public class HomeViewController : BaseViewController
                     }
                     break;
                 case 9://  完善收货地址
-                    SendMsg("eov", MainSceneController.ViewEnum.Address);
+                    SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.Address);
 
                     break;
                 default:
@@ -1098,7 +1098,7 @@ public class HomeViewController : BaseViewController
         NetInterface.getTaskCashingCheckPrize($"{item.type}", $"{item.id}", (sucMsg) =>
         {
             Dictionary<string, string> values = new Dictionary<string, string>();
-            values.Add("from", "doubletask");
+            values.Add("from", Constants.INTER_TWO_BUTTON_PLAY_SIGLE_OR_DOUBLE);
             values.Add("type", $"{item.type}");
             values.Add("taskId", $"{item.id}");
             // Same amount format as the isDouble 2 path: 25 grams becomes "25g", and 1 slot
@@ -1121,7 +1121,7 @@ public class HomeViewController : BaseViewController
     }
     void OnButtonShareClicked()
     {
-        SendMsg("eov", MainSceneController.ViewEnum.Share);
+        SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.Share);
         // Cooldown of 0.15 s to prevent double taps from opening the view twice.
         ChickenUtils.SetButtonCooldown(this, buttonShare, 0.15f);
     }
@@ -1202,7 +1202,7 @@ public class HomeViewController : BaseViewController
     }
     void OnButtonSettingClicked()
     {
-        SendMsg("eov", MainSceneController.ViewEnum.Setting);
+        SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.Setting);
         ChickenUtils.SetButtonCooldown(this, buttonSetting, 0.15f);
     }
     /// <summary>
@@ -1243,24 +1243,24 @@ public class HomeViewController : BaseViewController
     }
     void OnButtonEggClicked()
     {
-        SendMsg("eov", MainSceneController.ViewEnum.Address);
+        SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.Address);
         ChickenUtils.SetButtonCooldown(this, buttonEgg, 0.15f);
     }
     void OnButtonRelationsClicked()
     {
-        SendMsg("eov", MainSceneController.ViewEnum.Relations);
+        SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.Relations);
         ChickenUtils.SetButtonCooldown(this, buttonRelations, 0.15f);
     }
     void OnButtonAddressClicked()
     {
-        SendMsg("eov", MainSceneController.ViewEnum.Address);
+        SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.Address);
         ChickenUtils.SetButtonCooldown(this, buttonAddress, 0.15f);
 
     }
 
     void OnButtonStrategyClicked()
     {
-        SendMsg("eov", MainSceneController.ViewEnum.Strategy);
+        SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.Strategy);
         ChickenUtils.SetButtonCooldown(this, buttonStrategy, 0.15f);
     }
 

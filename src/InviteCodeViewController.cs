@@ -18,7 +18,7 @@ public class InviteCodeViewController : BaseViewController {
         buttonBack.onClick.AddListener(OnButtonBackClicked);
     }
 	private void OnButtonBackClicked(){
-        SendMsg("ecv", viewName);
+        SendMsg(Constants.EVENT_CLOSE_VIEW, viewName);
         ChickenUtils.SetButtonCooldown(this, buttonBack, 0.15f);
 	}
 	//接受邀请按钮

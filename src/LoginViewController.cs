@@ -42,7 +42,7 @@ public class LoginViewController : BaseViewController{
     }
 
     public void OnBtnBackClicked(){
-		SendMsg("ecv",viewName);
+		SendMsg(Constants.EVENT_CLOSE_VIEW,viewName);
 	}
 
 
@@ -74,7 +74,7 @@ public class LoginViewController : BaseViewController{
             // Binding path: the stored WeChat token goes with the number and code; on success the
             // user is tracked and flagged as logged in.
             NetInterface.sendWechatLogin(strPhoneNumber, strVerifyCode, UserData.Instance.userWXToken, (sucMsg) => {
-                SendMsg("eov", MainSceneController.ViewEnum.Home);
+                SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.Home);
                 Tracking.Instance.register("" + UserData.Instance.userId);
                 Tracking.Instance.login("" + UserData.Instance.userId);
                 UserData.Instance.logged = true;
@@ -85,7 +85,7 @@ public class LoginViewController : BaseViewController{
         else
         {
             NetInterface.SendLogin(strPhoneNumber, strVerifyCode, (sucMsg) => {
-                SendMsg("eov", MainSceneController.ViewEnum.Home);
+                SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.Home);
                 Tracking.Instance.register("" + UserData.Instance.userId);
                 Tracking.Instance.login("" + UserData.Instance.userId);
                 UserData.Instance.logged = true;

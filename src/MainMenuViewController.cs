@@ -42,7 +42,7 @@ public class MainMenuViewController : BaseViewController
         {
             UserData.Instance.userIdent = ident;
             UserData.Instance.logged = true;
-            SendMsg("eov", MainSceneController.ViewEnum.Home);
+            SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.Home);
         }
     }
 
@@ -50,7 +50,7 @@ public class MainMenuViewController : BaseViewController
     {
         LoginViewController.loginType = "normal";
         MainSceneController.Instance.FindView(MainSceneController.ViewEnum.Login).GetComponent<LoginViewController>().Interface = "";
-        SendMsg("eov", MainSceneController.ViewEnum.Login);
+        SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.Login);
         ChickenUtils.SetButtonCooldown(this, buttonPhoneLogin, 0.15f);
     }
 

@@ -173,7 +173,7 @@ public class MainSceneController : MonoBehaviour, ISceneController
         {
             // Logout. v must be a boxed ViewEnum naming the top view. That view slides out while
             // the rest are removed at once.
-            case "elo":
+            case Constants.EVENT_LOG_OUT:
                 if ((ViewEnum)v == ViewEnum.MainMenu)
                 {
                     isTransRunning = false;
@@ -216,7 +216,7 @@ public class MainSceneController : MonoBehaviour, ISceneController
                     }
                 }
                 break;
-            case "eov":
+            case Constants.EVENT_OPEN_VIEW:
                 try
                 {
                     obj = FindView((ViewEnum)v);
@@ -244,7 +244,7 @@ public class MainSceneController : MonoBehaviour, ISceneController
                     ChickenUtils.LogError("Constants.EVENT_OPEN_VIEW + v: " + obj + " exception" + e.ToString());
                 }
                 break;
-            case "ecv":
+            case Constants.EVENT_CLOSE_VIEW:
                 try
                 {
                     // If FindView returns null, the next line throws and the catch clears
@@ -343,7 +343,7 @@ public class MainSceneController : MonoBehaviour, ISceneController
                     toastManager.CreatToast("session过期,请重新登录");
                     // The stack must not be empty here, and v gets the top view's name so that
                     // view slides out.
-                    SendMsg("elo", GetCurrentView().GetComponent<IViewController>().viewName);
+                    SendMsg(Constants.EVENT_LOG_OUT, GetCurrentView().GetComponent<IViewController>().viewName);
                     PlayerPrefs.DeleteKey("user_ident");
                     return false;
                 }

@@ -93,14 +93,14 @@ public class Network : MonoBehaviour
             }
             NetInterface.sendWxLogin(token, (suc) =>
             {
-                MainSceneController.Instance.SendMsg("eov", MainSceneController.ViewEnum.Home);
+                MainSceneController.Instance.SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.Home);
                 Tracking.Instance.login("" + UserData.Instance.userId);
                 UserData.Instance.logged = true;
             }, (fail) =>
             {
                 LoginViewController.loginType = "wechat";
                 MainSceneController.Instance.FindView(MainSceneController.ViewEnum.Login).GetComponent<LoginViewController>().Interface = "/api/user/existMobile";
-                MainSceneController.Instance.SendMsg("eov", MainSceneController.ViewEnum.Login);
+                MainSceneController.Instance.SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.Login);
             });
         });
     }
