@@ -10,9 +10,9 @@ public class CodeInput : MonoBehaviour
 
     private UnityAction<string> OnCodeChanged;
 
-    public void SetOnCodeChangedListener(UnityAction<string> v)
+    public void SetOnCodeChangedListener(UnityAction<string> listener)
     {
-        OnCodeChanged = v;
+        OnCodeChanged = listener;
     }
 
     private void Awake()
@@ -29,15 +29,15 @@ public class CodeInput : MonoBehaviour
     /// Puts one character in each Text box. Characters beyond the box count are dropped from both
     /// the display and the callback. With 4 boxes, "12345" shows 1, 2, 3, 4 and reports "1234".
     /// </summary>
-    private void OnCodeValueChanged(string arg0)
+    private void OnCodeValueChanged(string text)
     {
         var allCode = "";
         for (var i = 0; i < codeTexts.Count; i++)
         {
             var value = "";
-            if (arg0.Length > i)
+            if (text.Length > i)
             {
-                value += arg0[i];
+                value += text[i];
             }
 
             codeTexts[i].text = value;

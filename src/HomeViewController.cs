@@ -395,13 +395,13 @@ public class HomeViewController : BaseViewController
         ShowAlertNotification();
     }
 
-    private void OnToggleValueChanged(bool flag)
+    private void OnToggleValueChanged(bool isOn)
     {
         // onValueChanged fires on both the toggle being switched off and the one being switched
-        // on. Acting only when flag is true stops the tab from being switched twice.
+        // on. Acting only when isOn is true stops the tab from being switched twice.
         foreach (Toggle toggle in this.toggleGroup.ActiveToggles())
         {
-            if (flag)
+            if (isOn)
             {
                 // Closes the previous tab before the new one opens. This hides the banner that
                 // Feed and Mine show, so it is not left over the Mission tab.

@@ -65,11 +65,11 @@ public class InviteCodeViewController : BaseViewController {
         ChickenUtils.SetButtonCooldown(this, buttonCommit, 0.15f);
 	}
 
-	private void OnInviteCodeChanged(string arg0)
+	private void OnInviteCodeChanged(string code)
     {
         // Committing needs at least one character per code box, e.g. 6 boxes need a 6-character
         // code.
-        buttonCommit.interactable = arg0.Length >= codeInput.codeTexts.Count;
-		inviteCode = arg0;
+        buttonCommit.interactable = code.Length >= codeInput.codeTexts.Count;
+		inviteCode = code;
 	}
 }

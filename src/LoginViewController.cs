@@ -46,16 +46,16 @@ public class LoginViewController : BaseViewController{
 	}
 
 
-	public void OnPhoneInputChanged(string v){
-        ChickenUtils.LogInfo(v);
-        strPhoneNumber = v;
+	public void OnPhoneInputChanged(string phone){
+        ChickenUtils.LogInfo(phone);
+        strPhoneNumber = phone;
         // Login stays enabled only while both the number and the code are valid, so both change
         // handlers recompute it.
         loginButton.interactable = ChickenUtils.validatePhoneNumber (strPhoneNumber)&&ChickenUtils.validateVerifyCode(strVerifyCode);
 	}
 
-	public void OnVerifyCodeInputChanged(string v){
-        strVerifyCode = v;
+	public void OnVerifyCodeInputChanged(string code){
+        strVerifyCode = code;
         loginButton.interactable = ChickenUtils.validatePhoneNumber (strPhoneNumber)&&ChickenUtils.validateVerifyCode(strVerifyCode);
 	}
 

@@ -228,10 +228,10 @@ public class MainSceneController : MonoBehaviour, ISceneController
                     {
                         // The push comes after this, so GetCurrentView still returns the previous
                         // top, which gets OnHiden.
-                        GameObject tmpObject = GetCurrentView();
-                        if (tmpObject != null)
+                        GameObject topView = GetCurrentView();
+                        if (topView != null)
                         {
-                            tmpObject.GetComponent<IViewController>().OnHiden();
+                            topView.GetComponent<IViewController>().OnHiden();
                         }
                         PushView(obj);
                         isTransRunning = false;
