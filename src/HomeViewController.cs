@@ -154,10 +154,10 @@ public class HomeViewController : BaseViewController
     {
         NetInterface.getNoticeRollList((successMsg) =>
         {
-            JSONObject checkprizeJson = new JSONObject(successMsg);
-            if (checkprizeJson != null && checkprizeJson.HasField("content"))
+            JSONObject json = new JSONObject(successMsg);
+            if (json != null && json.HasField("content"))
             {
-                JSONObject content = checkprizeJson.GetField("content");
+                JSONObject content = json.GetField("content");
                 if (content != null && content.IsArray)
                 {
                     string msgs = "";
@@ -182,10 +182,10 @@ public class HomeViewController : BaseViewController
     {
         NetInterface.getBubbleNum((successMsg) =>
         {
-            JSONObject checkprizeJson = new JSONObject(successMsg);
-            if (checkprizeJson != null)
+            JSONObject json = new JSONObject(successMsg);
+            if (json != null)
             {
-                JSONObject content = checkprizeJson.GetField("content");
+                JSONObject content = json.GetField("content");
                 if (content != null && content.IsNumber)
                 {
                     // This chained assignment stores the count in UserData and uses it to decide
@@ -230,10 +230,10 @@ public class HomeViewController : BaseViewController
         {
             NetInterface.getFeedAction((successMsg) =>
             {
-                JSONObject checkprizeJson = new JSONObject(successMsg);
-                if (checkprizeJson != null)
+                JSONObject json = new JSONObject(successMsg);
+                if (json != null)
                 {
-                    var codeObject = checkprizeJson.GetField("code");
+                    var codeObject = json.GetField("code");
                     // Only the codes -5000 (asks for a video feed) and 200 (feed done) get a
                     // reaction. Any other code leaves the chicken and the dialog unchanged.
                     if (codeObject.IsNumber && (int)codeObject.n == -5000)
@@ -480,10 +480,10 @@ public class HomeViewController : BaseViewController
     {
         NetInterface.getBubbleCheck((suc) =>
         {
-            JSONObject checkprizeJson = new JSONObject(suc);
-            if (checkprizeJson != null)
+            JSONObject json = new JSONObject(suc);
+            if (json != null)
             {
-                JSONObject content = checkprizeJson.GetField("content");
+                JSONObject content = json.GetField("content");
                 string differentColor = MainSceneController.getGreenString(content.str);
 
                 // The check's content text is passed on as bindCross for the doubled-reward alert.
@@ -497,19 +497,19 @@ public class HomeViewController : BaseViewController
         NetInterface.getBubbleAction((success) =>
         {
 
-            Dictionary<string, string> from = new Dictionary<string, string>();
-            from.Add("from", "bubble");
+            Dictionary<string, string> values = new Dictionary<string, string>();
+            values.Add("from", "bubble");
 
             // Both branches show the same alert. bindCross is also added to the extra values when
             // it is non-empty.
             if (!string.IsNullOrEmpty(bindCross))
             {
-                from.Add("bindCross", bindCross);
-                Ads.Instance.LoadAlertAd(bindCross + "\n观看视频领取双倍气泡奖励", "奖励翻倍", from);
+                values.Add("bindCross", bindCross);
+                Ads.Instance.LoadAlertAd(bindCross + "\n观看视频领取双倍气泡奖励", "奖励翻倍", values);
             }
             else
             {
-                Ads.Instance.LoadAlertAd(bindCross + "\n观看视频领取双倍气泡奖励", "奖励翻倍", from);
+                Ads.Instance.LoadAlertAd(bindCross + "\n观看视频领取双倍气泡奖励", "奖励翻倍", values);
             }
 
             requestUserInfo();
@@ -535,10 +535,10 @@ public class HomeViewController : BaseViewController
         // Hides the banner before opening the strategy page. The page's callback shows it again
         // when the page closes.
         SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.Strategy);
-        GameObject cloneObject = MainSceneController.Instance.FindView(MainSceneController.ViewEnum.Strategy);
-        if (cloneObject != null)
+        GameObject strategyView = MainSceneController.Instance.FindView(MainSceneController.ViewEnum.Strategy);
+        if (strategyView != null)
         {
-            StrategyViewController strategyViewController = cloneObject.GetComponent<StrategyViewController>();
+            StrategyViewController strategyViewController = strategyView.GetComponent<StrategyViewController>();
             if (strategyViewController != null)
             {
                 strategyViewController.callback = Ads.Instance.ShowBanner;
@@ -610,13 +610,13 @@ public class HomeViewController : BaseViewController
         chickenDialog.transform.DOScale(1, 0.2f).SetEase(Ease.OutBack);
         // Stops the previous hide timer so that a new line stays up for its full 4.8 s instead of
         // closing early on the old timer.
-        if (enumerator != null)
+        if (hideTalkCoroutine != null)
         {
-            StopCoroutine(this.enumerator);
+            StopCoroutine(this.hideTalkCoroutine);
         }
-        enumerator = StartCoroutine(HideChickTalk());
+        hideTalkCoroutine = StartCoroutine(HideChickTalk());
     }
-    Coroutine enumerator = null;
+    Coroutine hideTalkCoroutine = null;
     private IEnumerator HideChickTalk()
     {
         yield return new WaitForSeconds(4.8f);
