@@ -676,7 +676,7 @@ public class HomeViewController : BaseViewController
                         {
                             foreach (JSONObject subItem in item.list)
                             {
-                                MissionItem missionItem = UnityEngine.GameObject.Instantiate(listItem).GetComponent<MissionItem>();
+                                MissionItem missionItem = Instantiate(listItem).GetComponent<MissionItem>();
                                 missionItem.index = i;
                                 missionItem.SetOnItemClicked(OnMissionItemClicked);
                                 ChickenUtils.LogError("item:" + subItem.ToString());
@@ -1113,7 +1113,7 @@ public class HomeViewController : BaseViewController
     }
     public void SendTaskCheckPrizeRequest(string type, string taskId)
     {
-        NetInterface.getTaskCashingCheckPrize($"{type}", $"{taskId}", (sucMsg) =>
+        NetInterface.getTaskCashingCheckPrize(type, taskId, (sucMsg) =>
         {
             MainSceneController.showSucAd(sucMsg);
             runTaskListRequest();
@@ -1299,7 +1299,7 @@ public class HomeViewController : BaseViewController
                     {
                         // Only the string "1" counts as bound. Any other string shows the account
                         // as unbound.
-                        this.WechatBinded = jsonObject.str.Equals("1") ? true : false;
+                        this.WechatBinded = jsonObject.str.Equals("1");
                     }
                     // The phone state is shown as bound on every successful profile load, whatever
                     // the response contains.
@@ -1365,7 +1365,7 @@ public class HomeViewController : BaseViewController
                                 // Fills the egg bar as currentFeedEggs / 500, capped at 1. For
                                 // example 250 gives 0.5, and 600 gives 1. Zero, negative or
                                 // missing values leave it empty.
-                                eggSlider.value = (float)currentFeedEggs.f / 500f > 1f ? 1f : (float)currentFeedEggs.f / 500f;
+                                eggSlider.value = currentFeedEggs.f / 500f > 1f ? 1f : currentFeedEggs.f / 500f;
                             }
                         }
                         else

@@ -30,20 +30,20 @@ public class InviteCodeViewController : BaseViewController {
 		NetInterface.getCheckInvite(inviteCode,(sucMsg)=>{
 			NetInterface.getPutInviteMaster(inviteCode,(successMsg)=>{
                 var json = new JSONObject(successMsg);
-                if ((json != null))
+                if (json != null)
                 {
                     var message = json.GetField("message");
-                    if ((message != null) && message.IsString && !string.IsNullOrEmpty(message.str))
+                    if (message != null && message.IsString && !string.IsNullOrEmpty(message.str))
                     {
                         toastManager.CreatToast(message.str);
                     }
                 }
             }, (falidMsg)=>{
                 var json = new JSONObject(falidMsg);
-                if ((json != null))
+                if (json != null)
                 {
                     var message = json.GetField("message");
-                    if ((message != null) && message.IsString && !string.IsNullOrEmpty(message.str))
+                    if (message != null && message.IsString && !string.IsNullOrEmpty(message.str))
                     {
                         toastManager.CreatToast(message.str);
                     }
@@ -51,10 +51,10 @@ public class InviteCodeViewController : BaseViewController {
             });
 		},(falidMsg)=>{
             var json = new JSONObject(falidMsg);
-            if ((json != null))
+            if (json != null)
             {
                 var message = json.GetField("message");
-                if ((message != null) && message.IsString && !string.IsNullOrEmpty(message.str))
+                if (message != null && message.IsString && !string.IsNullOrEmpty(message.str))
                 {
                     toastManager.CreatToast(message.str);
                 }

@@ -107,7 +107,7 @@ public class MainSceneController : MonoBehaviour, ISceneController
             if (viewData.name == ViewEnum.MainMenu)
             {
                 PushView(viewData.view);
-                viewData.view.gameObject.GetComponent<IViewController>().OnOpen();
+                vc.OnOpen();
             }
         }
     }
@@ -387,7 +387,7 @@ public class MainSceneController : MonoBehaviour, ISceneController
             {
                 // The code is truncated to int, so 200.5 counts as 200. Nothing is shown unless
                 // message is a non-empty string.
-                if (rescode.IsNumber && (int)(rescode.n) != 200)
+                if (rescode.IsNumber && (int)rescode.n != 200)
                 {
                     JSONObject rescontent = json.GetField("message");
                     if (rescontent != null)
@@ -409,7 +409,7 @@ public class MainSceneController : MonoBehaviour, ISceneController
             JSONObject rescode = json.GetField("code");
             if (rescode != null)
             {
-                if (rescode.IsNumber && (int)(rescode.n) == 200)
+                if (rescode.IsNumber && (int)rescode.n == 200)
                 {
                     JSONObject rescontent = json.GetField("message");
                     if (rescontent != null)
@@ -431,7 +431,7 @@ public class MainSceneController : MonoBehaviour, ISceneController
             JSONObject rescode = json.GetField("code");
             if (rescode != null)
             {
-                if (rescode.IsNumber && (int)(rescode.n) != 200)
+                if (rescode.IsNumber && (int)rescode.n != 200)
                 {
                     JSONObject rescontent = json.GetField("message");
                     if (rescontent != null)
@@ -453,7 +453,7 @@ public class MainSceneController : MonoBehaviour, ISceneController
             JSONObject rescode = json.GetField("code");
             if (rescode != null)
             {
-                if (rescode.IsNumber && (int)(rescode.n) == 200)
+                if (rescode.IsNumber && (int)rescode.n == 200)
                 {
                     JSONObject rescontent = json.GetField("message");
                     if (rescontent != null)
@@ -502,15 +502,15 @@ public class MainSceneController : MonoBehaviour, ISceneController
             if (temp.ToCharArray().Length == 1)
             {
                 long firstCharInfo = Convert.ToInt64(temp.ToCharArray()[0]);
-                if ((firstCharInfo >= '0' && firstCharInfo <= '9'))
+                if (firstCharInfo >= '0' && firstCharInfo <= '9')
                 {
                     changeChickenNumber += temp;
                     for (int j = i + 1; j < source.Length; j++)
                     {
                         string afterResult = source.Substring(j, 1);
-                        if ((afterResult).ToCharArray().Length == 1)
+                        if (afterResult.ToCharArray().Length == 1)
                         {
-                            long result = Convert.ToInt64((afterResult).ToCharArray()[0]);
+                            long result = Convert.ToInt64(afterResult.ToCharArray()[0]);
                             // Digits, '.' and '*' extend the number. A unit ends it and is
                             // recorded, and any other character ends it with no unit.
                             if ((result < '0' || result > '9') && !afterResult.Equals(".") && !afterResult.Equals("*") && !afterResult.Equals("g") && !afterResult.Equals("个") && !afterResult.Equals("枚"))
