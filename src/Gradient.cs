@@ -51,8 +51,7 @@ public class Gradient : BaseMeshEffect
             UIVertex vertex = vertices[i];
             // The factor is 0 at the bottom edge and 1 at the top; a vertex halfway up gets an
             // even mix.
-            UnityEngine.Color32 color = UnityEngine.Color32.Lerp(bottomColor, topColor, (vertex.position.y - bottom) / height);
-            vertex.color = color;
+            vertex.color = Color32.Lerp(bottomColor, topColor, (vertex.position.y - bottom) / height);
             vh.SetUIVertex(vertex, i);
         }
     }

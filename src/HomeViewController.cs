@@ -661,8 +661,7 @@ public class HomeViewController : BaseViewController
         NetInterface.getUserTaskList((succesMsg) =>
         {
             listView.RemoveAllItems();
-            JSONObject taskListJson = new JSONObject(succesMsg);
-            UserData.Instance.userTaskListObject = taskListJson;
+            UserData.Instance.userTaskListObject = new JSONObject(succesMsg);
 
             if (UserData.Instance.userTaskListObject != null)
             {
@@ -873,8 +872,7 @@ public class HomeViewController : BaseViewController
                                 // above must set the final label before this line. Only "已完成"
                                 // disables the button.
                                 missionItem.buttonAction.interactable = !"已完成".Equals(missionItem.buttonText.text);
-                                var btnStr = missionItem.buttonText.text;
-                                if ("领奖励".Equals(btnStr))
+                                if ("领奖励".Equals(missionItem.buttonText.text))
                                 {
                                     Color newCol;
                                     ColorUtility.TryParseHtmlString("#FC6E00", out newCol);
@@ -905,8 +903,7 @@ public class HomeViewController : BaseViewController
     {
         NetInterface.getUserTaskSignList((succesMsg) =>
         {
-            JSONObject taskSignListJson = new JSONObject(succesMsg);
-            UserData.Instance.userTaskSignListObject = taskSignListJson;
+            UserData.Instance.userTaskSignListObject = new JSONObject(succesMsg);
 
             if (UserData.Instance.userTaskSignListObject != null)
             {
@@ -1025,8 +1022,7 @@ public class HomeViewController : BaseViewController
         // neither branch.
         if ((item.log == 0 && item.type != 2) || (item.type == 2 && item.fodderNumberKeep < 0))
         {
-            int pathid = item.pathId;
-            switch (pathid)
+            switch (item.pathId)
             {
                 case 1:// 回到邀请码填写页面
                     SendMsg(Constants.EVENT_OPEN_VIEW, MainSceneController.ViewEnum.InviteCode);
@@ -1275,8 +1271,7 @@ public class HomeViewController : BaseViewController
         }
         NetInterface.getUserInfo((succesMsg) =>
         {
-            JSONObject infoJson = new JSONObject(succesMsg);
-            UserData.Instance.userInfoObject = infoJson;
+            UserData.Instance.userInfoObject = new JSONObject(succesMsg);
 
             if (UserData.Instance.userInfoObject != null)
             {
